@@ -114,7 +114,7 @@ namespace SpectNow
         b = COLORTABLE[0, 2];
         return;
       }
-      if (v > 1)
+      if (v >= 1)
       {
         r = COLORTABLE[COLORNUMBER, 0];
         g = COLORTABLE[COLORNUMBER, 1];

@@ -316,5 +316,14 @@ namespace SpectNow.Tests
       Assert.False(Get<System.Windows.Forms.Timer>(closed, "timerToDraw").Enabled);
       Assert.Equal(IntPtr.Zero, Get<IntPtr>(closed, "hRtf"));
     }
+
+    [Fact]
+    public void MakeColorRampsFromBlackToWhite()
+    {
+      Assert.Equal(Color.Black.ToArgb(), MakeColor(-0.1).ToArgb());
+      Assert.Equal(Color.White.ToArgb(), MakeColor(1).ToArgb());
+      Assert.Equal(Color.White.ToArgb(), MakeColor(2).ToArgb());
+      Assert.Equal(Color.FromArgb(0, 255, 127).ToArgb(), MakeColor(0.5).ToArgb());
+    }
   }
 }
