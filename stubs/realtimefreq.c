@@ -112,7 +112,7 @@ int RtfStart(Rtf *p, int iDev, int nSamplesPerSec, int nBands, const double *pFr
     double im = p->a1[i] * sin(w) + p->a2[i] * sin(2 * w);
     p->gain[i] = sqrt(re * re + im * im);
     /* The power follows the output as fast as the resonator itself settles. */
-    p->smooth[i] = 1 - exp(-bw / 2);
+    p->smooth[i] = 1 - r;
   }
   p->pos = 0;
   p->taken = 0;
