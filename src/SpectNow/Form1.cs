@@ -162,7 +162,8 @@ namespace SpectNow
       ar = new byte[NUMBANDS];
       ag = new byte[NUMBANDS];
       ab = new byte[NUMBANDS];
-      hDbl = DblCreate(1024, 768);
+      // The buffer is as wide as the widest the form may grow, so every column of the picture fits.
+      hDbl = DblCreate(Math.Max(1024, MaximumSize.Width), 768);
       DblAttach(hDbl, pictureBoxSpect.Handle);
       // Sample Rate
       listBoxSampleRate.Items.Clear();

@@ -292,6 +292,13 @@ namespace SpectNow.Tests
         form.Width -= 100;
         Assert.Equal(picture.ClientSize.Width, Get<int>(form, "wide"));
         Assert.Equal(0, Get<int>(form, "xx"));
+        // Widest the screen allows: columns past 1024 are drawn too.
+        form.Width = form.MaximumSize.Width;
+        Assert.InRange(Get<int>(form, "wide"), 1040, 4096);
+        Set(form, "xx", 1024);
+        Pump(0.2);
+        int x = Get<int>(form, "xx"), tone = Nearest(Get<double[]>(form, "freqs"), 1000);
+        AssertPixel(MakeColor(Get<double[]>(form, "spects")[tone]), Shot(form), x - 1, tone);
       }, Wav("tone.wav", 1000));
     }
 
