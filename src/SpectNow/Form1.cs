@@ -42,8 +42,8 @@ namespace SpectNow
     public static extern void DblLine(IntPtr hDbl, int x, int y, int length, bool bHorz,
       byte[] pR, byte[] pG, byte[] pB);
     [DllImport("fastdraw.dll")]
-    public static extern bool DblBlt(IntPtr hDbl, int x, int y, int width, int hegiht,
-      int x2, int y2, int width2, int hegiht2);
+    public static extern bool DblBlt(IntPtr hDbl, int x, int y, int width, int height,
+      int x2, int y2, int width2, int height2);
     /// <summary>
     /// Copies a region at 1:1 scale, with the same width and height at source and destination.
     /// </summary>
