@@ -325,7 +325,6 @@ namespace SpectNow
     }
     private void Repaint()
     {
-      int w = pictureBoxSpect.Size.Width, h = pictureBoxSpect.Size.Height;
       DblBltNoStretch(hDbl, 0, 0, Size.Width, NUMBANDS, 0, 0);
     }
     private void pictureBoxSpect_Paint(object sender, PaintEventArgs e)
