@@ -219,7 +219,7 @@ namespace SpectNow
       }
       // Notes outside the band range snap to the end rows, so those rows carry no guide.
       invmask[0] = 0;
-      invmask[352] = 0;
+      invmask[NUMBANDS - 1] = 0;
     }
     private void UpdateDevice()
     {
